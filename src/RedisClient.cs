@@ -4,15 +4,15 @@ using WELDEREX.Tool.Redis.Abstractions;
 namespace WELDEREX.Tool.Redis;
 
 /// <summary>
-/// IRedisClient on StackExchange.Redis. The constructor only keeps the configuration text; Init
-/// connects with it.
+/// IRedisClient on StackExchange.Redis. The constructor only keeps the configuration options; Init
+/// connects with them.
 /// </summary>
 public class RedisClient : IRedisClient
 {
-    private readonly string _configuration;
+    private readonly ConfigurationOptions _configuration;
     private IDatabase _database = null!;
 
-    public RedisClient(string configuration)
+    public RedisClient(ConfigurationOptions configuration)
     {
         _configuration = configuration;
     }

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using StackExchange.Redis;
+using System.Reflection;
 using WELDEREX.Tool.Redis.Abstractions;
 using WELDEREX.Tool.Redis.Extendions.Builders;
 using WELDEREX.Tool.Redis.Extensions;
@@ -38,6 +39,17 @@ public class RedisClientTests
         var client = new RedisClientBuilder().WithIPAndPort("127.0.0.1", 1).WithConnectRetry(1).Build();
 
         await Assert.ThrowsAsync<RedisConnectionException>(client.Init);
+    }
+
+    [Fact]
+    public void Builder_KeepsReconnectTime()
+    {
+        var client = new RedisClientBuilder().WithReconnectTime(3000).Build();
+
+        var field = typeof(RedisClient).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        var policy = ((ConfigurationOptions)field.GetValue(client)!).ReconnectRetryPolicy;
+        Assert.False(policy.ShouldRetry(0, 2999));
+        Assert.True(policy.ShouldRetry(0, 3000));
     }
 
     [Fact]

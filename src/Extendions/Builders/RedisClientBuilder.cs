@@ -76,8 +76,8 @@ public class RedisClientBuilder
 
     public IRedisClient Build()
     {
-        // Null client name, user or password are left out of the generated string, so unset fields
-        // fall back to the library defaults.
+        // Null client name, user or password stay unset in the options, so unset fields fall back
+        // to the library defaults.
         var connectionStr = new ConfigurationOptions
         {
             EndPoints =
@@ -91,8 +91,8 @@ public class RedisClientBuilder
             User = _user,
             ReconnectRetryPolicy = new LinearRetry(_reconnectTime)
         };
-        // Only the rendered configuration text is passed on, so settings are fixed at Build time
-        // and later With calls do not affect a client already built.
-        return new RedisClient(connectionStr.ToString());
+        // The options are built anew on each call, so settings are fixed at Build time and later
+        // With calls do not affect a client already built.
+        return new RedisClient(connectionStr);
     }
 }

@@ -78,7 +78,7 @@ public class RedisClientBuilder
     {
         // Null client name, user or password stay unset in the options, so unset fields fall back
         // to the library defaults.
-        var connectionStr = new ConfigurationOptions
+        var configuration = new ConfigurationOptions
         {
             EndPoints =
             {
@@ -93,6 +93,6 @@ public class RedisClientBuilder
         };
         // The options are built anew on each call, so settings are fixed at Build time and later
         // With calls do not affect a client already built.
-        return new RedisClient(connectionStr);
+        return new RedisClient(configuration);
     }
 }

@@ -139,8 +139,7 @@ namespace WELDEREX.Tool.Redis.Extensions
 
         public static async Task<bool> SetDateTime(this IRedisClient client, string key, DateTime? dateTime, TimeSpan? timeSpan = null)
         {
-            var value = dateTime?.ToString(DateTimeFormat);
-            return await client.Set(key, value, timeSpan);
+            return await client.Set(key, dateTime?.ToString(DateTimeFormat), timeSpan);
         }
 
         /// <summary>
